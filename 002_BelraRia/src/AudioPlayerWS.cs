@@ -14,7 +14,7 @@ using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
-using ERR_AudioPlayer;
+using ZalraTro;
 using ERR_ThreadSafeLogger;
 
 namespace BelraRia
@@ -24,12 +24,12 @@ namespace BelraRia
     {
         private static string baseDir = Settings.Default.WavFileBaseDirectory;
         private static TimeSpan tcFailover = new TimeSpan(0, 0, 0,0,0);
-        private static AudioPlayer.AudioLevel alFailover = new AudioPlayer.AudioLevel { left = 0, right = 0 };
+        private static AudioLevel alFailover = new AudioLevel { left = 0, right = 0 };
 
         //Persistant audioplayer object, continues playing through client reconnects
         private AudioPlayer player = null;
 
-        public List<AudioPlayer.Device> getDevices()
+        public List<SoundDevice> getDevices()
         {
             return AudioPlayer.getDevices();
         }
@@ -78,7 +78,7 @@ namespace BelraRia
             return true;
         }
 
-        public AudioPlayer.AudioLevel getLevels()
+        public AudioLevel getLevels()
         {
             if (player != null)
             {
@@ -151,13 +151,17 @@ namespace BelraRia
                 {
                     HttpGetEnabled = true,
                     HttpGetUrl = new Uri(Settings.Default.ServiceBaseMetadataAddress),
+#if !MONO
                     MetadataExporter = { PolicyVersion = PolicyVersion.Policy15 }
+#endif
                 };
                 host.Description.Behaviors.Add(serviceag);
 
+#if !MONO
                 //Set Binding security
                 binding.Security.Mode = SecurityMode.Message; //binding mode to use message security
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Windows; //use windows credentials as client identity used for authentication
+#endif
 
                 //Add Endpoint to host
                 host.AddServiceEndpoint(typeof(IAudioPlayerWS), binding, "netTCPBinding", baseAddress); //add a TCP endpoint to the host.

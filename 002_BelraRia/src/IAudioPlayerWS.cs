@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using ERR_AudioPlayer;
+using ZalraTro;
 
 namespace BelraRia
 {
@@ -13,7 +13,7 @@ namespace BelraRia
         /// Returns list of audio devices on this machine
         /// </summary>
         [OperationContract]
-        List<AudioPlayer.Device> getDevices();
+        List<SoundDevice> getDevices();
         /// <summary>
         /// Plays file, from pointed time, on specific audio device
         /// </summary>
@@ -36,7 +36,7 @@ namespace BelraRia
         /// Gets current audio levels of audioplayer
         /// </summary>
         [OperationContract]
-        AudioPlayer.AudioLevel getLevels();
+        AudioLevel getLevels();
 
         [OperationContract]
         bool seekForward(int hours, int minutes, int seconds, int milliseconds);

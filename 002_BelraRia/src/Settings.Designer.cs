@@ -15,7 +15,7 @@ namespace BelraRia {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("net.tcp://192.168.1.100:8007/")]
+        [global::System.Configuration.DefaultSettingValueAttribute("net.tcp://localhost:8007/")]
         public string ServiceBaseAddress {
             get {
                 return ((string)(this["ServiceBaseAddress"]));
@@ -27,7 +27,7 @@ namespace BelraRia {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://192.168.1.100:8008/")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:8008/")]
         public string ServiceBaseMetadataAddress {
             get {
                 return ((string)(this["ServiceBaseMetadataAddress"]));
@@ -51,7 +51,7 @@ namespace BelraRia {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("C:\\MEDIA\\")]
+        [global::System.Configuration.DefaultSettingValueAttribute("MEDIA/")]
         public string WavFileBaseDirectory {
             get {
                 return ((string)(this["WavFileBaseDirectory"]));
@@ -63,7 +63,7 @@ namespace BelraRia {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("192.168.1.100")]
+        [global::System.Configuration.DefaultSettingValueAttribute("127.0.0.1")]
         public string tcpHostIp {
             get {
                 return ((string)(this["tcpHostIp"]));
