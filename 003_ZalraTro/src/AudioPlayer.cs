@@ -248,6 +248,7 @@ namespace ZalraTro
                 // The level is cleared so the meter falls to zero instead of holding its last
                 // peak.
                 if (fileWaveStream != null) fileWaveStream.Close();
+                fileWaveStream = null;
 
                 // level
                 audioLevel.left = 0;
