@@ -132,7 +132,7 @@ namespace BelraRia
         static NetTcpBinding binding = new NetTcpBinding();
         static Thread listenerThread;
         static bool tcpListenerEnabled = true;
-        static dataPacket cachedPacket = new dataPacket();
+        static ChyronDataPacket cachedPacket = new ChyronDataPacket();
         static string cachedFilename = string.Empty;
         static string cachedAudioDevice = string.Empty;
         static TimeSpan cachedInPoint = new TimeSpan(0, 0, 0, 1, 0); //1 sec default
@@ -207,7 +207,7 @@ namespace BelraRia
 
                 //Start listening for incoming tcp connections
                 log.Write("STARTING LISTENER THREAD");
-                listenerThread = new Thread(tcpListen);
+                listenerThread = new Thread(tcpListen) { IsBackground = true }; //ends with the process, even while blocked in Accept or Read
                 listenerThread.Start();
             }
             catch (Exception ex)
@@ -220,7 +220,7 @@ namespace BelraRia
         {
             log.Write("CLOSE");
             tcpListenerEnabled = false;
-            Thread.Sleep(100); //wait for thread to shutdown
+            Thread.Sleep(100); //let the listener thread see the flag; it is a background thread, so it does not keep the process alive
             try
             {
                 host.Close();
@@ -282,9 +282,9 @@ namespace BelraRia
                                                     try
                                                     {
                                                         //deserialize to array and or class
-                                                        XmlSerializer serializer = new XmlSerializer(typeof(dataPacket));
+                                                        XmlSerializer serializer = new XmlSerializer(typeof(ChyronDataPacket));
                                                         StringReader sr = new StringReader(Encoding.GetEncoding(1200).GetString(data));
-                                                        cachedPacket = (dataPacket) serializer.Deserialize(sr);
+                                                        cachedPacket = (ChyronDataPacket) serializer.Deserialize(sr);
                                                         sr.Close();
                                                         cachedFilename = cachedPacket.TagName1;
                                                         if(Settings.Default.isGuardService == false) {

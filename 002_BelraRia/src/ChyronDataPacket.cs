@@ -4,6 +4,7 @@ namespace BelraRia
     /// Plain mutable holder with no validation: every string field starts null and port starts 0
     /// until set, so consumers must handle unset pairs and an unset endpoint themselves.
     /// </summary>
+    [System.Xml.Serialization.XmlRoot("dataPacket")] // the root element that senders use
     public class ChyronDataPacket
     {
         /// <summary>
