@@ -8,7 +8,7 @@ namespace Tests
 {
     /// <summary>
     /// Runs the built BelraRia.exe as its users do, with mono-service in the foreground, from a
-    /// folder of its own with a.wav (3 s) in MEDIA/ there; stops it with a plain kill.
+    /// folder of its own with a.wav (5 s) in MEDIA/ there; stops it with a plain kill.
     /// </summary>
     sealed class Service : IDisposable
     {
@@ -21,7 +21,7 @@ namespace Tests
             {
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(Dir, file));
             }
-            Wav.Write(Path.Combine(Directory.CreateDirectory(Path.Combine(Dir, "MEDIA")).FullName, "a.wav"), 3);
+            Wav.Write(Path.Combine(Directory.CreateDirectory(Path.Combine(Dir, "MEDIA")).FullName, "a.wav"), 5);
             Process = Process.Start(new ProcessStartInfo("mono-service", "-l:belraria.lock --no-daemon BelraRia.exe") { WorkingDirectory = Dir, UseShellExecute = false });
             for (int i = 0; i < 200 && !Log().Contains("TCP WAITING FOR CONNECTION"); i++) Thread.Sleep(50);
         }

@@ -80,7 +80,7 @@ namespace Tests
         public void ChyronPacketsCacheTheFileAndStartStopPlayIt()
         {
             using (new Service())
-            using (var client = new TcpClient("127.0.0.1", 8000))
+            using (var client = new TcpClient("127.0.0.1", 8000) { ReceiveTimeout = 20000 })
             {
                 var chyron = client.GetStream();
                 Assert.Equal(0, Send(chyron, Packet("missing.wav", "00:00:00:000")));
