@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -96,6 +98,21 @@ namespace Tests
                 Assert.InRange(WithProxy(proxy => proxy.getTime()), TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2));
                 Assert.Equal(1, Send(chyron, ">>!STOP!<<"));
                 Assert.Equal(TimeSpan.Zero, WithProxy(proxy => proxy.getTime()));
+            }
+        }
+
+        [Fact]
+        public void InstallutilRunsTheProjectInstaller()
+        {
+            string installutil = Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "installutil.exe");
+            foreach (var option in new[] { "", "/uninstall " })
+            {
+                var run = Process.Start(new ProcessStartInfo("mono", installutil + " " + option + "BelraRia.exe")
+                    { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true });
+                string output = run.StandardOutput.ReadToEnd();
+                run.WaitForExit();
+                Assert.Equal(0, run.ExitCode);
+                Assert.Contains(option == "" ? "OnCommitted" : "OnAfterUninstall", output);
             }
         }
 
