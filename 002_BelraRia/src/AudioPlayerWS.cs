@@ -207,7 +207,7 @@ namespace BelraRia
 
                 //Start listening for incoming tcp connections
                 log.Write("STARTING LISTENER THREAD");
-                listenerThread = new Thread(tcpListen) { IsBackground = true }; //ends with the process, even while blocked in Accept or Read
+                listenerThread = new Thread(tcpListen) { IsBackground = true }; //a background thread: blocked in Accept or Read, it does not keep the process alive
                 listenerThread.Start();
             }
             catch (Exception ex)
@@ -220,7 +220,7 @@ namespace BelraRia
         {
             log.Write("CLOSE");
             tcpListenerEnabled = false;
-            Thread.Sleep(100); //let the listener thread see the flag; it is a background thread, so it does not keep the process alive
+            Thread.Sleep(100); //let the listener thread see the flag
             try
             {
                 host.Close();
