@@ -110,6 +110,7 @@ namespace Tests
         public void QueriesAreNeutralWithoutAFileAndAfterTheEnd()
         {
             var missing = new AudioPlayer(Path.Combine(dir, "missing.wav"), TimeSpan.Zero, device, 50, false);
+            Assert.False(missing.Play());
             AssertNeutral(missing);
             Assert.Equal(-1, missing.Volume);
             Assert.True(missing.Stop());

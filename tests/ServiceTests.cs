@@ -50,6 +50,7 @@ namespace Tests
                 {
                     Assert.Equal(device, Assert.Single(proxy.getDevices()).guid);
                     Assert.False(proxy.play("../x.wav", device, TimeSpan.Zero));
+                    Assert.False(proxy.play("missing.wav", device, TimeSpan.Zero));
                     Assert.True(proxy.play("a.wav", device, TimeSpan.Zero));
                     Thread.Sleep(300);
                     var time = proxy.getTime();
@@ -88,7 +89,11 @@ namespace Tests
                 Assert.Equal(0, Send(chyron, Packet("missing.wav", "00:00:00:000")));
                 Assert.Equal(0, Send(chyron, Packet("../BelraRia.exe", "00:00:00:000")));
                 Assert.Equal(0, Send(chyron, "no packet"));
-                Assert.Equal(1, Send(chyron, Packet("a.wav", "00:00:02:000")));
+                var packet = Encoding.Unicode.GetBytes(Packet("a.wav", "00:00:02:000"));
+                chyron.Write(packet, 0, 121);
+                Thread.Sleep(300);
+                chyron.Write(packet, 121, packet.Length - 121);
+                Assert.Equal(1, chyron.ReadByte());
                 Assert.Equal(1, Send(chyron, ">>!START!<<"));
                 Assert.True(WithProxy(proxy => proxy.getTime()) >= TimeSpan.FromSeconds(2));
 

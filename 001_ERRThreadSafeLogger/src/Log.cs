@@ -23,7 +23,8 @@ namespace ERR_ThreadSafeLogger
                 {
                     try
                     {
-                        sw.WriteLine(DateTime.Now + "." + DateTime.Now.Millisecond   + ": " + message );
+                        DateTime now = DateTime.Now;
+                        sw.WriteLine(now + "." + now.Millisecond   + ": " + message );
                     }
                     catch (Exception)
                     {

@@ -43,9 +43,9 @@ namespace BelraRia
             {
                 player.Stop();
             }
-            player = new AudioPlayer(baseDir + filename, tcIn, device, 50,true);
+            player = new AudioPlayer(baseDir + filename, tcIn, device, 50,false);
 
-            return true;
+            return player.Play();
         }
 
         private static bool IsInsideBaseDirectory(string baseDirectory, string filename)
@@ -131,6 +131,7 @@ namespace BelraRia
         static Log log = new Log("log\\AudioPlayerWSETV2");
         static NetTcpBinding binding = new NetTcpBinding();
         static Thread listenerThread;
+        static TcpListener listener;
         static bool tcpListenerEnabled = true;
         static ChyronDataPacket cachedPacket = new ChyronDataPacket();
         static string cachedFilename = string.Empty;
@@ -213,6 +214,7 @@ namespace BelraRia
             catch (Exception ex)
             {
                 log.Write(ex.ToString());
+                throw; //the service fails to start instead of running without its host
             }
         }
 
@@ -220,6 +222,7 @@ namespace BelraRia
         {
             log.Write("CLOSE");
             tcpListenerEnabled = false;
+            listener?.Stop(); //ends a wait in AcceptTcpClient
             Thread.Sleep(100); //let the listener thread see the flag
             try
             {
@@ -236,7 +239,7 @@ namespace BelraRia
             log.Write("TCP LISTENING @ " + Settings.Default.tcpHostIp + ":" + Settings.Default.tcpHostPort);
             IPAddress serverIpAddress = IPAddress.Parse(Settings.Default.tcpHostIp);
             IPEndPoint ipEnd = new IPEndPoint(IPAddress.Any, Settings.Default.tcpHostPort); //doesnt work with IP addresses, assigned by windows, need IPAddress.Any;
-            TcpListener listener = new TcpListener(ipEnd);
+            listener = new TcpListener(ipEnd);
             listener.Start();
 
             //client
@@ -268,7 +271,7 @@ namespace BelraRia
                                             if(data.Take(start.Length).SequenceEqual(start))
                                             {
                                                 log.Write("START " + cachedFilename + "  " + cachedAudioDevice + "\n");
-                                                writer.Write(proxy.play(cachedFilename, new Guid(cachedAudioDevice), cachedInPoint));
+                                                writer.Write(Guid.TryParse(cachedAudioDevice, out Guid device) && proxy.play(cachedFilename, device, cachedInPoint));
                                             }
                                             else
                                             {
@@ -283,7 +286,15 @@ namespace BelraRia
                                                     {
                                                         //deserialize to array and or class
                                                         XmlSerializer serializer = new XmlSerializer(typeof(ChyronDataPacket));
-                                                        StringReader sr = new StringReader(Encoding.GetEncoding(1200).GetString(data));
+                                                        List<byte> received = data.Take(read).ToList();
+                                                        string text = Encoding.GetEncoding(1200).GetString(received.ToArray());
+                                                        //a packet can arrive over several reads: read on until its root element is closed
+                                                        while (text.Contains("<dataPacket") && !text.Contains("</dataPacket>") && (read = reader.Read(data, 0, data.Length)) != 0)
+                                                        {
+                                                            received.AddRange(data.Take(read));
+                                                            text = Encoding.GetEncoding(1200).GetString(received.ToArray());
+                                                        }
+                                                        StringReader sr = new StringReader(text);
                                                         cachedPacket = (ChyronDataPacket) serializer.Deserialize(sr);
                                                         sr.Close();
                                                         cachedFilename = cachedPacket.TagName1;

@@ -217,6 +217,9 @@ namespace ZalraTro
             }
             catch (Exception e)
             {
+                // With no file the output is released too, so Play has no effect and returns false.
+                waveOut.Dispose();
+                waveOut = null;
                 return false;
             }
             return true;
