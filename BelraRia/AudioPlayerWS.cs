@@ -23,7 +23,7 @@ namespace BelraRia
     public class AudioPlayerWS : IAudioPlayerWS
     {
         private static string baseDir = Settings.Default.WavFileBaseDirectory;
-        private static TimeSpan tcFailover = new TimeSpan(0, 0, 0,0,0);
+        private static TimeSpan tcFailover = TimeSpan.Zero;
         private static AudioLevel alFailover = new AudioLevel { left = 0, right = 0 };
 
         //Persistant audioplayer object, continues playing through client reconnects
@@ -137,8 +137,8 @@ namespace BelraRia
         static string cachedFilename = string.Empty;
         static string cachedAudioDevice = string.Empty;
         static TimeSpan cachedInPoint = new TimeSpan(0, 0, 0, 1, 0); //1 sec default
-        static byte[] start = Encoding.GetEncoding(1200).GetBytes(">>!START!<<");
-        static byte[] stop = Encoding.GetEncoding(1200).GetBytes(">>!STOP!<<");
+        static byte[] start = Encoding.Unicode.GetBytes(">>!START!<<");
+        static byte[] stop = Encoding.Unicode.GetBytes(">>!STOP!<<");
 
         static void Main()
         {
@@ -287,12 +287,12 @@ namespace BelraRia
                                                         //deserialize to array and or class
                                                         XmlSerializer serializer = new XmlSerializer(typeof(ChyronDataPacket));
                                                         List<byte> received = data.Take(read).ToList();
-                                                        string text = Encoding.GetEncoding(1200).GetString(received.ToArray());
+                                                        string text = Encoding.Unicode.GetString(received.ToArray());
                                                         //a packet can arrive over several reads: read on until its root element is closed
                                                         while (text.Contains("<dataPacket") && !text.Contains("</dataPacket>") && (read = reader.Read(data, 0, data.Length)) != 0)
                                                         {
                                                             received.AddRange(data.Take(read));
-                                                            text = Encoding.GetEncoding(1200).GetString(received.ToArray());
+                                                            text = Encoding.Unicode.GetString(received.ToArray());
                                                         }
                                                         StringReader sr = new StringReader(text);
                                                         cachedPacket = (ChyronDataPacket) serializer.Deserialize(sr);
@@ -318,7 +318,7 @@ namespace BelraRia
                                                     }
                                                     catch (Exception ex)
                                                     {
-                                                        log.Write("PARSER FAILURE: RECEIVED DATA: " + Encoding.GetEncoding(1200).GetString(data) + "\n");
+                                                        log.Write("PARSER FAILURE: RECEIVED DATA: " + Encoding.Unicode.GetString(data) + "\n");
                                                         log.Write("ERR: MSG: "+ex.ToString()+ "\n");
                                                         writer.Write(false);
                                                     }
