@@ -53,7 +53,7 @@ namespace BelraRia
             string root = string.IsNullOrEmpty(baseDirectory)
                 ? Directory.GetCurrentDirectory().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar
                 : Path.GetFullPath(baseDirectory);
-            string fullPath = Path.GetFullPath(root + (string.IsNullOrEmpty(baseDirectory) ? filename ?? string.Empty : Path.GetFullPath(baseDirectory + filename).Substring(0, 0) + (baseDirectory + filename).Substring(baseDirectory.Length)));
+            string fullPath = Path.GetFullPath(root + filename);
             return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
         public TimeSpan getTime()
@@ -148,7 +148,7 @@ namespace BelraRia
             // Catch startup errors and log them
             try
             {
-                ServiceMetadataBehavior serviceag = new ServiceMetadataBehavior
+                ServiceMetadataBehavior metadataBehavior = new ServiceMetadataBehavior
                 {
                     HttpGetEnabled = true,
                     HttpGetUrl = new Uri(Settings.Default.ServiceBaseMetadataAddress),
@@ -156,7 +156,7 @@ namespace BelraRia
                     MetadataExporter = { PolicyVersion = PolicyVersion.Policy15 }
 #endif
                 };
-                host.Description.Behaviors.Add(serviceag);
+                host.Description.Behaviors.Add(metadataBehavior);
 
 #if !MONO
                 //Set Binding security
@@ -260,8 +260,7 @@ namespace BelraRia
                                 {
                                     //stream data from client
                                     byte[] data = new byte[clientSocket.ReceiveBufferSize];
-                                    int read = 0;
-                                    read = reader.Read(data, 0, clientSocket.ReceiveBufferSize);
+                                    int read = reader.Read(data, 0, clientSocket.ReceiveBufferSize);
                                     if (read != 0)
                                     {
                                         ChannelFactory<IAudioPlayerWS> wcfClientChannelFactory = new ChannelFactory<IAudioPlayerWS>(binding, new EndpointAddress(Settings.Default.ServiceBaseAddress + "netTCPBinding"));

@@ -99,7 +99,6 @@ namespace ZalraTro
                 {
                     // Values outside 0 to 1.5 are ignored. 1.5 allows boosting the signal by half.
                     if (value >= 0 && value <= 1.5f) waveChannel.Volume = value;
-                    else { };
 
                 }
             }
@@ -156,7 +155,7 @@ namespace ZalraTro
 
         public Guid? GetDevice()
         {
-            return lastDeviceGuid; ;
+            return lastDeviceGuid;
         }
 
         private WaveStream GetWaveStream(String fileFullPath, TimeSpan tcIn)
